@@ -164,6 +164,7 @@ namespace CpkTest
             this.columnHeader8,
             this.columnHeader_localPath,
             this.columnHeader_dateTime});
+            this.listView_contentsList.ContextMenuStrip = this.contextMenuStrip_listMenu;
             this.listView_contentsList.FullRowSelect = true;
             this.listView_contentsList.GridLines = true;
             this.listView_contentsList.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.Nonclickable;
@@ -408,6 +409,7 @@ namespace CpkTest
             // 
             // toolStripTextBox_baseDirectory
             // 
+            this.toolStripTextBox_baseDirectory.AutoSize = false;
             this.toolStripTextBox_baseDirectory.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             this.toolStripTextBox_baseDirectory.Name = "toolStripTextBox_baseDirectory";
             this.toolStripTextBox_baseDirectory.ReadOnly = true;
@@ -937,6 +939,7 @@ namespace CpkTest
              CpkMaker.GetDllVersionString() + "  "
              +toolStripStatusLabel1.Text;
             SetGapToolBerText();
+            FormMain_SizeChanged(this, e);
 
             LoadSettings();
         }
@@ -1028,9 +1031,9 @@ namespace CpkTest
         {
             if (this.listView_contentsList.SelectedItems.Count > 0)
             {
-                // Column 1 holds the ID or No. value, not the file name, because column 0 is the
-                // blank state-icon column.
-                return this.listView_contentsList.SelectedItems[0].SubItems[1].Text;
+                // Column 2 holds the file name; column 0 is the blank state-icon column and column
+                // 1 the ID or No. value.
+                return this.listView_contentsList.SelectedItems[0].SubItems[2].Text;
             }
             return "";
         }
@@ -1039,7 +1042,7 @@ namespace CpkTest
         {
             if (this.listView_contentsList.SelectedItems.Count > 0)
             {
-                return this.listView_contentsList.SelectedItems[0].SubItems[4].Text;
+                return this.listView_contentsList.SelectedItems[0].SubItems[3].Text;
             }
             return "";
         }
@@ -1048,8 +1051,9 @@ namespace CpkTest
         {
             if (e.KeyCode == Keys.Delete)
             {
-                // The text of columns 1 and 4 is joined with a backslash. With nothing selected
-                // the result is "\\", never "", so this check always passes.
+                // The content file path (column 3) and the file name (column 2) are joined with a
+                // backslash. With nothing selected the result is "\\", never "", so this check
+                // always passes.
                 string filename = GetCurrentFilePath()+ "\\" + GetCurrentFileNeme();
                 if (filename.Equals("") == false)
                 {
@@ -1288,6 +1292,13 @@ namespace CpkTest
                 MessageBox.Show("This is not CPK File");
                 return;
             }
+            /* 保存先を選んで書き出す */
+            SaveFileDialog dlg = new SaveFileDialog();
+            dlg.FileName = System.IO.Path.GetFileName(m_cpkmkr.FileDatas.FileData[i].FilePath);
+            if (dlg.ShowDialog() == DialogResult.OK)
+            {
+                m_cpkmkr.ExtractFile(i, dlg.FileName);
+            }
         }
 
         private void StartExtract(string extractpath)
@@ -1467,9 +1478,16 @@ namespace CpkTest
         private void FormMain_SizeChanged(object sender, EventArgs e)
         {
             System.Drawing.Size tmp;
+            // The form may be scaled inside InitializeComponent, before Load has measured the gap.
+            if (m_gap_width_text == 0)
+            {
+                return;
+            }
             tmp = this.toolStripTextBox_baseDirectory.Size;
             tmp.Width = this.Size.Width - m_gap_width_text;
             this.toolStripTextBox_baseDirectory.Size = tmp;
+            // Mono sizes a tool strip's text box by its text; the minimum keeps the width.
+            this.toolStripTextBox_baseDirectory.TextBox.MinimumSize = new System.Drawing.Size(tmp.Width, 0);
         }
 
         private string GetApplicationVersionFromResource()
