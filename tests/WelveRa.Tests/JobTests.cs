@@ -151,12 +151,7 @@ namespace WelveRa.Tests
             Run(f =>
             {
                 Register(f, Path.Combine(root, "base"));
-                Answer<FormSave>(s =>
-                {
-                    Field<ComboBox>(s, "comboBox_cpkFilePath").Text = cpk;
-                    Field<Button>(s, "button_startToBuilding").PerformClick();
-                });
-                Click(f, "button_buildCpkFile_Click");
+                StartBuild(f, cpk);
                 Pump(() => Status(f).StartsWith("Building... "));
                 Click(f, "button_cancel_Click");
                 Assert.Equal("Canceled.", Status(f));
@@ -221,13 +216,7 @@ namespace WelveRa.Tests
                 Register(f, Path.Combine(root, "base"));
                 Build(f, cpk, s => Field<CheckBox>(s, "checkBox_maskDirInfo").Checked = true);
                 Drop(f, cpk);
-                AnswerDialog("Browse For Folder", d => Field<FolderBrowserDialog>(f, "folderBrowserDialog_extractFile").SelectedPath = output);
-                string asked = null;
-                AnswerBox(DialogResult.Yes, text => asked = text);
-                Func<string> done = AnswerMessage();
-                Click(f, "button_extract_file_Click");
-                Assert.Equal("Output the internal files. Ready?\r\n" + output, asked);
-                Assert.Equal("WelveRa|Complete.", done());
+                Assert.Equal("Output the internal files. Ready?\r\n" + output + "|WelveRa|Complete.", Extract(f, output));
             });
             foreach (string name in new[] { "a.txt", "sub/n.txt", "sub/r.bin" })
             {

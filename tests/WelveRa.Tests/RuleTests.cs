@@ -19,12 +19,7 @@ namespace WelveRa.Tests
                 Register(f, Path.Combine(root, "base"));
                 string said = null;
                 AnswerBox(DialogResult.OK, text => said = text);
-                Answer<CpkTest.FormSave>(s =>
-                {
-                    Field<ComboBox>(s, "comboBox_cpkFilePath").Text = Path.Combine(root, "missing", "out.cpk");
-                    Field<Button>(s, "button_startToBuilding").PerformClick();
-                });
-                Click(f, "button_buildCpkFile_Click");
+                StartBuild(f, Path.Combine(root, "missing", "out.cpk"));
                 Pump(() => said != null);
                 Assert.StartsWith("Error Stop : ", said);
                 Assert.Contains("out.cpk", said);
@@ -77,11 +72,7 @@ namespace WelveRa.Tests
                 Drop(f, ids);
                 Assert.Equal("ID", Field<ColumnHeader>(f, "columnHeader_first").Text);
                 Assert.Equal(0, Field<ColumnHeader>(f, "columnHeader_filename").Width);
-                AnswerDialog("Browse For Folder", d => Field<FolderBrowserDialog>(f, "folderBrowserDialog_extractFile").SelectedPath = output);
-                AnswerBox(DialogResult.Yes);
-                Func<string> done = AnswerMessage();
-                Click(f, "button_extract_file_Click");
-                Assert.Equal("WelveRa|Complete.", done());
+                Assert.EndsWith("|WelveRa|Complete.", Extract(f, output));
                 Assert.Equal(File.ReadAllBytes(Path.Combine(root, "base", "sub", "n.txt")), File.ReadAllBytes(Path.Combine(output, n)));
             });
         }

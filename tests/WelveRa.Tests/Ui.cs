@@ -183,8 +183,8 @@ namespace WelveRa.Tests
             Click(f, "toolStripButton_openPackingFolder_Click");
         }
 
-        /// <summary> Builds through the Build dialog; returns the "Complete" window's title and text </summary>
-        public static string Build(FormMain f, string cpk, Action<FormSave> choose = null)
+        /// <summary> Starts a build through the Build dialog </summary>
+        public static void StartBuild(FormMain f, string cpk, Action<FormSave> choose = null)
         {
             Answer<FormSave>(s =>
             {
@@ -192,10 +192,27 @@ namespace WelveRa.Tests
                 if (choose != null) choose(s);
                 Field<Button>(s, "button_startToBuilding").PerformClick();
             });
-            Func<string> done = AnswerMessage();
             Click(f, "button_buildCpkFile_Click");
+        }
+
+        /// <summary> Builds; returns the "Complete" window's title and text </summary>
+        public static string Build(FormMain f, string cpk, Action<FormSave> choose = null)
+        {
+            Func<string> done = AnswerMessage();
+            StartBuild(f, cpk, choose);
             Pump(() => done() != null);
             return done();
+        }
+
+        /// <summary> Extracts the opened CPK into a folder; returns what the box asked and the closing window </summary>
+        public static string Extract(FormMain f, string folder)
+        {
+            string asked = null;
+            AnswerDialog("Browse For Folder", d => Field<FolderBrowserDialog>(f, "folderBrowserDialog_extractFile").SelectedPath = folder);
+            AnswerBox(DialogResult.Yes, text => asked = text);
+            Func<string> done = AnswerMessage();
+            Click(f, "button_extract_file_Click");
+            return asked + "|" + done();
         }
 
         /// <summary> Opens a file as a drop on the window does </summary>
