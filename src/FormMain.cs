@@ -769,7 +769,7 @@ namespace CpkTest
             if (mask == null) return false;
 
             // The pattern is not anchored, so it matches anywhere in the relative path. For
-            // example "[.]bak" also excludes "x.bak.txt".
+            // example "\.bak" also excludes "x.bak.txt".
             return System.Text.RegularExpressions.Regex.IsMatch(str, mask,
                         System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
@@ -1052,12 +1052,11 @@ namespace CpkTest
             if (e.KeyCode == Keys.Delete)
             {
                 // The content file path (column 3) and the file name (column 2) are joined with a
-                // backslash. With nothing selected the result is "\\", never "", so this check
-                // always passes.
-                string filename = GetCurrentFilePath()+ "\\" + GetCurrentFileNeme();
+                // backslash. With nothing selected the name is "" and nothing is deleted.
+                string filename = GetCurrentFileNeme();
                 if (filename.Equals("") == false)
                 {
-                    m_cpkmkr.DeleteFile(filename);
+                    m_cpkmkr.DeleteFile(GetCurrentFilePath() + "\\" + filename);
                     ShowInfo(m_cpkmkr);
                 }
             }
@@ -1225,10 +1224,9 @@ namespace CpkTest
                         str3 = m_cpkmkr.GetRemainTimeString();
                         str2 = m_cpkmkr.GetElapsedTimeString();
                         str = m_cpkmkr.GetProgress().ToString("F2");
-                        // This pads the progress figure so the status text keeps a steady width.
-                        // Because the pad width is 10 minus the length, a longer figure gets less
-                        // padding.
-                        str = str.PadLeft(10 - str.Length);
+                        // This pads the progress figure to 10 characters so the status text keeps
+                        // a steady width.
+                        str = str.PadLeft(10);
                         SetStatusBarMessage(string.Format("Building... {0}%  {1} ({2}) ", str, str3, str2)
                                                  + m_cpkmkr.WorkingMessage);
                         SetStatusBarMessageRight("");
@@ -1267,7 +1265,7 @@ namespace CpkTest
             /* CPKファイルが選択されたのなら */
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                AnalizeCpkFile(openFileDialog.FileName);
+                RegisterCpkFileOrBaseDirectory(openFileDialog.FileName);
             }
         }
 
@@ -1452,15 +1450,15 @@ namespace CpkTest
                 }
 
                 /*  正規表現に特殊な文字の処理 */
-                str = str.Replace(".", "[.]");
-                str = str.Replace("\\", "\\\\");
+                // Every character is escaped first, line breaks included, so '.', '\', '[' or '('
+                // are matched as typed.
+                str = System.Text.RegularExpressions.Regex.Escape(str);
                 // Each remaining line becomes one alternative, so "a.txt\r\nb.txt" becomes
-                // "a[.]txt|b[.]txt" and any line that matches excludes a file.
-                str = str.Replace("\r\n", "|");
-                // Order matters: '.' is bracketed and '\' doubled before '*' becomes ".*", so the
-                // '.' that replacement adds stays a wildcard. Example: "*.bak" becomes ".*[.]bak".
-                str = str.Replace("*", ".*");
-                str = str.Replace("?", ".?");
+                // "a\.txt|b\.txt" and any line that matches excludes a file.
+                str = str.Replace("\\r\\n", "|");
+                // Only the escaped wildcards become patterns. Example: "*.bak" becomes ".*\.bak".
+                str = str.Replace("\\*", ".*");
+                str = str.Replace("\\?", ".");
 
                 return str;
             }

@@ -81,7 +81,8 @@ namespace CpkTest
 
         private void button_cpkFilePathReffer_Click(object sender, EventArgs e)
         {
-            this.saveFileDialog.InitialDirectory = this.CpkFilePath;
+            // The dialog opens in the folder of the path in the box; a blank box leaves it unset.
+            this.saveFileDialog.InitialDirectory = string.IsNullOrWhiteSpace(this.CpkFilePath) ? "" : Path.GetDirectoryName(this.CpkFilePath);
             if (this.saveFileDialog.ShowDialog() == DialogResult.OK) {
                 this.comboBox_cpkFilePath.Text = this.saveFileDialog.FileName.Replace("\\", "/");
             }

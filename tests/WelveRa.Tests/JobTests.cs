@@ -86,24 +86,25 @@ namespace WelveRa.Tests
             File.WriteAllText(Path.Combine(dir, "old.bak"), "x");
             File.WriteAllText(Path.Combine(dir, "sub", "x1.dat"), "x");
             File.WriteAllText(Path.Combine(dir, "x2.dat"), "x");
+            File.WriteAllText(Path.Combine(dir, "[draft] plan.txt"), "x");
             Run(f =>
             {
                 Register(f, dir);
                 string asked = null;
-                // A blank line must not exclude everything; "?" and a folder in the pattern count.
-                Answer<FormEditor>(e => { e.textBox_editText.Text = "*.bak\r\n\r\nsub/x?.dat"; e.DialogResult = DialogResult.OK; });
+                // A blank line must not exclude everything; "?", "[" and a folder in the pattern count.
+                Answer<FormEditor>(e => { e.textBox_editText.Text = "*.bak\r\n\r\nsub/x?.dat\r\n[draft]*"; e.DialogResult = DialogResult.OK; });
                 AnswerBox(DialogResult.Yes, text => asked = text);
                 Click(f, "button_editExcludeFiles_Click");
                 Assert.Equal("Updates a contents list by new excluded list ?", asked);
                 Assert.Equal(new[] { "a.txt", "n.txt", "r.bin", "x2.dat" },
                     List(f).Items.Cast<ListViewItem>().Select(x => x.SubItems[2].Text).OrderBy(x => x));
-                Assert.Equal("2 file(s) excluded.", Status(f, "toolStripStatusLabel_rightMessage"));
+                Assert.Equal("3 file(s) excluded.", Status(f, "toolStripStatusLabel_rightMessage"));
                 Assert.Contains("sub/x?.dat", File.ReadAllText(Path.Combine(ExeDir, "WelveRaExcludedFiles.txt")));
 
                 FormEditor seen = null;
                 Answer<FormEditor>(e => { seen = e; e.DialogResult = DialogResult.Cancel; });
                 Click(f, "button_editExcludeFiles_Click");
-                Assert.Equal("*.bak\r\nsub/x?.dat\r\n", seen.textBox_editText.Text);
+                Assert.Equal("*.bak\r\nsub/x?.dat\r\n[draft]*\r\n", seen.textBox_editText.Text);
             });
         }
 
