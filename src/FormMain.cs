@@ -1291,11 +1291,13 @@ namespace CpkTest
                 return;
             }
             /* 保存先を選んで書き出す */
-            SaveFileDialog dlg = new SaveFileDialog();
-            dlg.FileName = System.IO.Path.GetFileName(m_cpkmkr.FileDatas.FileData[i].FilePath);
-            if (dlg.ShowDialog() == DialogResult.OK)
+            using (SaveFileDialog dlg = new SaveFileDialog())
             {
-                m_cpkmkr.ExtractFile(i, dlg.FileName);
+                dlg.FileName = System.IO.Path.GetFileName(m_cpkmkr.FileDatas.FileData[i].FilePath);
+                if (dlg.ShowDialog() == DialogResult.OK)
+                {
+                    m_cpkmkr.ExtractFile(i, dlg.FileName);
+                }
             }
         }
 
