@@ -16,14 +16,14 @@ namespace CpkTest
         {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormSave));
-            this.button_cpkFilePathReffer = new System.Windows.Forms.Button();
+            this.button_cpkFilePathRefer = new System.Windows.Forms.Button();
             this.label_cpkFilePath = new System.Windows.Forms.Label();
             this.checkBox_tryCompression = new System.Windows.Forms.CheckBox();
             this.groupBox_settings = new System.Windows.Forms.GroupBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this.button_default = new System.Windows.Forms.Button();
             this.label_outputHeader = new System.Windows.Forms.Label();
             this.comboBox_filemode = new System.Windows.Forms.ComboBox();
-            this.label1 = new System.Windows.Forms.Label();
+            this.label_filemode = new System.Windows.Forms.Label();
             this.checkBox_outputHeader = new System.Windows.Forms.CheckBox();
             this.checkBox_maskDirInfo = new System.Windows.Forms.CheckBox();
             this.button_startToBuilding = new System.Windows.Forms.Button();
@@ -34,17 +34,17 @@ namespace CpkTest
             this.groupBox_settings.SuspendLayout();
             this.SuspendLayout();
             // 
-            // button_cpkFilePathReffer
+            // button_cpkFilePathRefer
             // 
-            this.button_cpkFilePathReffer.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
-            this.button_cpkFilePathReffer.Location = new System.Drawing.Point(547, 27);
-            this.button_cpkFilePathReffer.Margin = new System.Windows.Forms.Padding(3, 4, 3, 4);
-            this.button_cpkFilePathReffer.Name = "button_cpkFilePathReffer";
-            this.button_cpkFilePathReffer.Size = new System.Drawing.Size(33, 24);
-            this.button_cpkFilePathReffer.TabIndex = 4;
-            this.button_cpkFilePathReffer.Text = "...";
-            this.button_cpkFilePathReffer.UseVisualStyleBackColor = true;
-            this.button_cpkFilePathReffer.Click += new System.EventHandler(this.button_cpkFilePathReffer_Click);
+            this.button_cpkFilePathRefer.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.button_cpkFilePathRefer.Location = new System.Drawing.Point(547, 27);
+            this.button_cpkFilePathRefer.Margin = new System.Windows.Forms.Padding(3, 4, 3, 4);
+            this.button_cpkFilePathRefer.Name = "button_cpkFilePathRefer";
+            this.button_cpkFilePathRefer.Size = new System.Drawing.Size(33, 24);
+            this.button_cpkFilePathRefer.TabIndex = 4;
+            this.button_cpkFilePathRefer.Text = "...";
+            this.button_cpkFilePathRefer.UseVisualStyleBackColor = true;
+            this.button_cpkFilePathRefer.Click += new System.EventHandler(this.button_cpkFilePathRefer_Click);
             // 
             // label_cpkFilePath
             // 
@@ -69,10 +69,10 @@ namespace CpkTest
             // groupBox_settings
             // 
             this.groupBox_settings.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
-            this.groupBox_settings.Controls.Add(this.button1);
+            this.groupBox_settings.Controls.Add(this.button_default);
             this.groupBox_settings.Controls.Add(this.label_outputHeader);
             this.groupBox_settings.Controls.Add(this.comboBox_filemode);
-            this.groupBox_settings.Controls.Add(this.label1);
+            this.groupBox_settings.Controls.Add(this.label_filemode);
             this.groupBox_settings.Controls.Add(this.checkBox_outputHeader);
             this.groupBox_settings.Controls.Add(this.checkBox_maskDirInfo);
             this.groupBox_settings.Controls.Add(this.checkBox_tryCompression);
@@ -83,15 +83,15 @@ namespace CpkTest
             this.groupBox_settings.TabStop = false;
             this.groupBox_settings.Text = "Settings";
             // 
-            // button1
+            // button_default
             // 
-            this.button1.Location = new System.Drawing.Point(474, 19);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(75, 23);
-            this.button1.TabIndex = 5;
-            this.button1.Text = "Default";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button_default_Click);
+            this.button_default.Location = new System.Drawing.Point(474, 19);
+            this.button_default.Name = "button_default";
+            this.button_default.Size = new System.Drawing.Size(75, 23);
+            this.button_default.TabIndex = 5;
+            this.button_default.Text = "Default";
+            this.button_default.UseVisualStyleBackColor = true;
+            this.button_default.Click += new System.EventHandler(this.button_default_Click);
             // 
             // label_outputHeader
             // 
@@ -117,14 +117,14 @@ namespace CpkTest
             this.toolTip.SetToolTip(this.comboBox_filemode, "choose the file mode of the CPK file.");
             this.comboBox_filemode.SelectedValueChanged += new System.EventHandler(this.comboBox_filemode_SelectedValueChanged);
             // 
-            // label1
+            // label_filemode
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(12, 67);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(62, 15);
-            this.label1.TabIndex = 0;
-            this.label1.Text = "File Mode";
+            this.label_filemode.AutoSize = true;
+            this.label_filemode.Location = new System.Drawing.Point(12, 67);
+            this.label_filemode.Name = "label_filemode";
+            this.label_filemode.Size = new System.Drawing.Size(62, 15);
+            this.label_filemode.TabIndex = 0;
+            this.label_filemode.Text = "File Mode";
             // 
             // checkBox_outputHeader
             // 
@@ -211,7 +211,7 @@ namespace CpkTest
             this.Controls.Add(this.button_startToBuilding);
             this.Controls.Add(this.groupBox_settings);
             this.Controls.Add(this.label_cpkFilePath);
-            this.Controls.Add(this.button_cpkFilePathReffer);
+            this.Controls.Add(this.button_cpkFilePathRefer);
             this.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.Margin = new System.Windows.Forms.Padding(3, 4, 3, 4);
@@ -229,13 +229,13 @@ namespace CpkTest
             this.PerformLayout();
         }
 
-        private System.Windows.Forms.Button button_cpkFilePathReffer;
+        private System.Windows.Forms.Button button_cpkFilePathRefer;
         private System.Windows.Forms.Label label_cpkFilePath;
         private System.Windows.Forms.CheckBox checkBox_tryCompression;
         private System.Windows.Forms.GroupBox groupBox_settings;
         private System.Windows.Forms.Button button_startToBuilding;
         private System.Windows.Forms.Button button_cancel;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label label_filemode;
         private System.Windows.Forms.ComboBox comboBox_filemode;
         private System.Windows.Forms.CheckBox checkBox_outputHeader;
         private System.Windows.Forms.Label label_outputHeader;
@@ -243,7 +243,7 @@ namespace CpkTest
         private System.Windows.Forms.CheckBox checkBox_maskDirInfo;
         private System.Windows.Forms.ToolTip toolTip;
         private System.Windows.Forms.ComboBox comboBox_cpkFilePath;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button button_default;
 
         CyvirelCpkMaker.UCAlignSlider alignSlider;
         private void InitializeAlignSlider()

@@ -79,7 +79,7 @@ namespace CpkTest
             this.Close();
         }
 
-        private void button_cpkFilePathReffer_Click(object sender, EventArgs e)
+        private void button_cpkFilePathRefer_Click(object sender, EventArgs e)
         {
             // The dialog opens in the folder of the path in the box; a blank box leaves it unset.
             this.saveFileDialog.InitialDirectory = string.IsNullOrWhiteSpace(this.CpkFilePath) ? "" : Path.GetDirectoryName(this.CpkFilePath);
