@@ -43,12 +43,12 @@ namespace CpkTest
         private System.Windows.Forms.ListView listView_contentsList;
         private System.Windows.Forms.ColumnHeader columnHeader_first;
         private System.Windows.Forms.ColumnHeader columnHeader_filename;
-        private System.Windows.Forms.ColumnHeader columnHeader3;
+        private System.Windows.Forms.ColumnHeader columnHeader_dataSize;
         private System.Windows.Forms.ColumnHeader columnHeader_contentFilePath;
-        private System.Windows.Forms.StatusStrip statusStrip1;
+        private System.Windows.Forms.StatusStrip statusStrip;
         private System.Windows.Forms.FolderBrowserDialog folderBrowserDialog;
-        private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabel1;
-        private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabel2;
+        private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabel_message;
+        private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabel_fileCount;
         private System.Windows.Forms.Button button_clear;
         private System.Windows.Forms.Timer timer_build;
         private System.Windows.Forms.ColumnHeader columnHeader_localPath;
@@ -58,21 +58,21 @@ namespace CpkTest
         private System.Windows.Forms.ContextMenuStrip contextMenuStrip_listMenu;
         private System.Windows.Forms.ToolStripMenuItem writeToNewFileToolStripMenuItem;
         private System.Windows.Forms.FolderBrowserDialog folderBrowserDialog_extractFile;
-        private System.Windows.Forms.ColumnHeader columnHeader7;
-        private System.Windows.Forms.ColumnHeader columnHeader8;
+        private System.Windows.Forms.ColumnHeader columnHeader_originalSize;
+        private System.Windows.Forms.ColumnHeader columnHeader_compressPercentage;
         private System.Windows.Forms.Button button_editExceptionFiles;
         private System.Windows.Forms.ToolStripContainer toolStripContainer;
         private System.Windows.Forms.ToolStrip toolStripBase;
         private System.Windows.Forms.ToolStripButton toolStripButton_openCpkFile;
         private System.Windows.Forms.ToolStripTextBox toolStripTextBox_baseDirectory;
-        private System.Windows.Forms.ToolStripLabel toolStripLabel1;
+        private System.Windows.Forms.ToolStripLabel toolStripLabel_baseDirectory;
         private System.Windows.Forms.ToolStripButton toolStripButton_openPackingFolder;
         private System.Windows.Forms.ToolTip toolTip;
         private System.Windows.Forms.ToolStripButton toolStripButton_extractToFile;
         private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabel_rightMessage;
         private System.Windows.Forms.Button button_cancel;
         private System.Windows.Forms.ImageList imageList;
-        private System.Windows.Forms.ColumnHeader columnHeader1;
+        private System.Windows.Forms.ColumnHeader columnHeader_stateIcon;
         private System.Windows.Forms.Button button_showCpkFileInfo;
 
         /// <summary> 
@@ -92,23 +92,23 @@ namespace CpkTest
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormMain));
             this.button_buildCpkFile = new System.Windows.Forms.Button();
             this.listView_contentsList = new System.Windows.Forms.ListView();
-            this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
+            this.columnHeader_stateIcon = new System.Windows.Forms.ColumnHeader();
             this.columnHeader_first = new System.Windows.Forms.ColumnHeader();
             this.columnHeader_filename = new System.Windows.Forms.ColumnHeader();
             this.columnHeader_contentFilePath = new System.Windows.Forms.ColumnHeader();
-            this.columnHeader3 = new System.Windows.Forms.ColumnHeader();
-            this.columnHeader7 = new System.Windows.Forms.ColumnHeader();
-            this.columnHeader8 = new System.Windows.Forms.ColumnHeader();
+            this.columnHeader_dataSize = new System.Windows.Forms.ColumnHeader();
+            this.columnHeader_originalSize = new System.Windows.Forms.ColumnHeader();
+            this.columnHeader_compressPercentage = new System.Windows.Forms.ColumnHeader();
             this.columnHeader_localPath = new System.Windows.Forms.ColumnHeader();
             this.columnHeader_dateTime = new System.Windows.Forms.ColumnHeader();
             this.imageList = new System.Windows.Forms.ImageList(this.components);
             this.contextMenuStrip_listMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.writeToNewFileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.statusStrip1 = new System.Windows.Forms.StatusStrip();
-            this.toolStripStatusLabel1 = new System.Windows.Forms.ToolStripStatusLabel();
+            this.statusStrip = new System.Windows.Forms.StatusStrip();
+            this.toolStripStatusLabel_message = new System.Windows.Forms.ToolStripStatusLabel();
             this.toolStripProgressBar = new System.Windows.Forms.ToolStripProgressBar();
             this.toolStripStatusLabel_rightMessage = new System.Windows.Forms.ToolStripStatusLabel();
-            this.toolStripStatusLabel2 = new System.Windows.Forms.ToolStripStatusLabel();
+            this.toolStripStatusLabel_fileCount = new System.Windows.Forms.ToolStripStatusLabel();
             this.folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog();
             this.button_clear = new System.Windows.Forms.Button();
             this.timer_build = new System.Windows.Forms.Timer(this.components);
@@ -119,14 +119,14 @@ namespace CpkTest
             this.button_showCpkFileInfo = new System.Windows.Forms.Button();
             this.button_cancel = new System.Windows.Forms.Button();
             this.toolStripBase = new System.Windows.Forms.ToolStrip();
-            this.toolStripLabel1 = new System.Windows.Forms.ToolStripLabel();
+            this.toolStripLabel_baseDirectory = new System.Windows.Forms.ToolStripLabel();
             this.toolStripTextBox_baseDirectory = new System.Windows.Forms.ToolStripTextBox();
             this.toolStripButton_openPackingFolder = new System.Windows.Forms.ToolStripButton();
             this.toolStripButton_extractToFile = new System.Windows.Forms.ToolStripButton();
             this.toolStripButton_openCpkFile = new System.Windows.Forms.ToolStripButton();
             this.toolTip = new System.Windows.Forms.ToolTip(this.components);
             this.contextMenuStrip_listMenu.SuspendLayout();
-            this.statusStrip1.SuspendLayout();
+            this.statusStrip.SuspendLayout();
             this.toolStripContainer.ContentPanel.SuspendLayout();
             this.toolStripContainer.TopToolStripPanel.SuspendLayout();
             this.toolStripContainer.SuspendLayout();
@@ -155,13 +155,13 @@ namespace CpkTest
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
             this.listView_contentsList.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
-            this.columnHeader1,
+            this.columnHeader_stateIcon,
             this.columnHeader_first,
             this.columnHeader_filename,
             this.columnHeader_contentFilePath,
-            this.columnHeader3,
-            this.columnHeader7,
-            this.columnHeader8,
+            this.columnHeader_dataSize,
+            this.columnHeader_originalSize,
+            this.columnHeader_compressPercentage,
             this.columnHeader_localPath,
             this.columnHeader_dateTime});
             this.listView_contentsList.ContextMenuStrip = this.contextMenuStrip_listMenu;
@@ -178,10 +178,10 @@ namespace CpkTest
             this.listView_contentsList.View = System.Windows.Forms.View.Details;
             this.listView_contentsList.DoubleClick += new System.EventHandler(this.listView_contentsList_DoubleClick);
             // 
-            // columnHeader1
+            // columnHeader_stateIcon
             // 
-            this.columnHeader1.Text = "";
-            this.columnHeader1.Width = 21;
+            this.columnHeader_stateIcon.Text = "";
+            this.columnHeader_stateIcon.Width = 21;
             // 
             // columnHeader_first
             // 
@@ -199,23 +199,23 @@ namespace CpkTest
             this.columnHeader_contentFilePath.Text = "Content File Path";
             this.columnHeader_contentFilePath.Width = 174;
             // 
-            // columnHeader3
+            // columnHeader_dataSize
             // 
-            this.columnHeader3.Text = "Data Size";
-            this.columnHeader3.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
-            this.columnHeader3.Width = 90;
+            this.columnHeader_dataSize.Text = "Data Size";
+            this.columnHeader_dataSize.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+            this.columnHeader_dataSize.Width = 90;
             // 
-            // columnHeader7
+            // columnHeader_originalSize
             // 
-            this.columnHeader7.Text = "Original Size";
-            this.columnHeader7.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
-            this.columnHeader7.Width = 90;
+            this.columnHeader_originalSize.Text = "Original Size";
+            this.columnHeader_originalSize.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+            this.columnHeader_originalSize.Width = 90;
             // 
-            // columnHeader8
+            // columnHeader_compressPercentage
             // 
-            this.columnHeader8.Text = "%";
-            this.columnHeader8.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
-            this.columnHeader8.Width = 58;
+            this.columnHeader_compressPercentage.Text = "%";
+            this.columnHeader_compressPercentage.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+            this.columnHeader_compressPercentage.Width = 58;
             // 
             // columnHeader_localPath
             // 
@@ -250,28 +250,28 @@ namespace CpkTest
             this.writeToNewFileToolStripMenuItem.Text = "Write to New File";
             this.writeToNewFileToolStripMenuItem.Click += new System.EventHandler(this.writeToNewFileToolStripMenuItem_Click);
             // 
-            // statusStrip1
+            // statusStrip
             // 
-            this.statusStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripStatusLabel1,
+            this.statusStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.toolStripStatusLabel_message,
             this.toolStripProgressBar,
             this.toolStripStatusLabel_rightMessage,
-            this.toolStripStatusLabel2});
-            this.statusStrip1.Location = new System.Drawing.Point(0, 445);
-            this.statusStrip1.Name = "statusStrip1";
-            this.statusStrip1.Padding = new System.Windows.Forms.Padding(1, 0, 17, 0);
-            this.statusStrip1.Size = new System.Drawing.Size(684, 22);
-            this.statusStrip1.TabIndex = 3;
-            this.statusStrip1.Text = "statusStrip1";
+            this.toolStripStatusLabel_fileCount});
+            this.statusStrip.Location = new System.Drawing.Point(0, 445);
+            this.statusStrip.Name = "statusStrip";
+            this.statusStrip.Padding = new System.Windows.Forms.Padding(1, 0, 17, 0);
+            this.statusStrip.Size = new System.Drawing.Size(684, 22);
+            this.statusStrip.TabIndex = 3;
+            this.statusStrip.Text = "statusStrip1";
             // 
-            // toolStripStatusLabel1
+            // toolStripStatusLabel_message
             // 
-            this.toolStripStatusLabel1.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
-            this.toolStripStatusLabel1.Name = "toolStripStatusLabel1";
-            this.toolStripStatusLabel1.Size = new System.Drawing.Size(620, 17);
-            this.toolStripStatusLabel1.Spring = true;
-            this.toolStripStatusLabel1.Text = "Drop a folder to pack or a CPK file to check.";
-            this.toolStripStatusLabel1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.toolStripStatusLabel_message.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
+            this.toolStripStatusLabel_message.Name = "toolStripStatusLabel_message";
+            this.toolStripStatusLabel_message.Size = new System.Drawing.Size(620, 17);
+            this.toolStripStatusLabel_message.Spring = true;
+            this.toolStripStatusLabel_message.Text = "Drop a folder to pack or a CPK file to check.";
+            this.toolStripStatusLabel_message.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // toolStripProgressBar
             // 
@@ -287,12 +287,12 @@ namespace CpkTest
             this.toolStripStatusLabel_rightMessage.Text = "     ";
             this.toolStripStatusLabel_rightMessage.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             // 
-            // toolStripStatusLabel2
+            // toolStripStatusLabel_fileCount
             // 
-            this.toolStripStatusLabel2.Name = "toolStripStatusLabel2";
-            this.toolStripStatusLabel2.Size = new System.Drawing.Size(21, 17);
-            this.toolStripStatusLabel2.Text = "    ";
-            this.toolStripStatusLabel2.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.toolStripStatusLabel_fileCount.Name = "toolStripStatusLabel_fileCount";
+            this.toolStripStatusLabel_fileCount.Size = new System.Drawing.Size(21, 17);
+            this.toolStripStatusLabel_fileCount.Text = "    ";
+            this.toolStripStatusLabel_fileCount.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             // 
             // folderBrowserDialog
             // 
@@ -390,7 +390,7 @@ namespace CpkTest
             this.toolStripBase.Dock = System.Windows.Forms.DockStyle.None;
             this.toolStripBase.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
             this.toolStripBase.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripLabel1,
+            this.toolStripLabel_baseDirectory,
             this.toolStripTextBox_baseDirectory,
             this.toolStripButton_openPackingFolder,
             this.toolStripButton_extractToFile,
@@ -401,11 +401,11 @@ namespace CpkTest
             this.toolStripBase.Stretch = true;
             this.toolStripBase.TabIndex = 0;
             // 
-            // toolStripLabel1
+            // toolStripLabel_baseDirectory
             // 
-            this.toolStripLabel1.Name = "toolStripLabel1";
-            this.toolStripLabel1.Size = new System.Drawing.Size(82, 22);
-            this.toolStripLabel1.Text = "Base Directory";
+            this.toolStripLabel_baseDirectory.Name = "toolStripLabel_baseDirectory";
+            this.toolStripLabel_baseDirectory.Size = new System.Drawing.Size(82, 22);
+            this.toolStripLabel_baseDirectory.Text = "Base Directory";
             // 
             // toolStripTextBox_baseDirectory
             // 
@@ -458,7 +458,7 @@ namespace CpkTest
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(684, 467);
             this.Controls.Add(this.toolStripContainer);
-            this.Controls.Add(this.statusStrip1);
+            this.Controls.Add(this.statusStrip);
             this.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.KeyPreview = true;
@@ -473,8 +473,8 @@ namespace CpkTest
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.FormMain_KeyDown);
             this.Load += new System.EventHandler(this.FormMain_Load);
             this.contextMenuStrip_listMenu.ResumeLayout(false);
-            this.statusStrip1.ResumeLayout(false);
-            this.statusStrip1.PerformLayout();
+            this.statusStrip.ResumeLayout(false);
+            this.statusStrip.PerformLayout();
             this.toolStripContainer.ContentPanel.ResumeLayout(false);
             this.toolStripContainer.TopToolStripPanel.ResumeLayout(false);
             this.toolStripContainer.ResumeLayout(false);
@@ -790,7 +790,7 @@ namespace CpkTest
             StartWatchingFolder(fpath);
 
             UpdateDiaplayItem(AppStatus.RegstingContentsFile);
-            toolStripStatusLabel1.Text = "";
+            toolStripStatusLabel_message.Text = "";
             this.Cursor = Cursors.WaitCursor;
             toolStripProgressBar.Visible = true;
 
@@ -856,7 +856,7 @@ namespace CpkTest
         /// <returns>成功時に真</returns>
         private bool AnalizeCpkFile(string fpath)
         {
-            toolStripStatusLabel1.Text = "";
+            toolStripStatusLabel_message.Text = "";
             if (Path.GetExtension(fpath).ToUpper().Equals(".CPK") == true)
             {
                 this.Cursor = Cursors.WaitCursor;
@@ -934,10 +934,10 @@ namespace CpkTest
         {
             /* バージョン情報 */
             this.Text = "WelveRa" + " Ver." + GetApplicationVersionFromResource();
-            toolStripStatusLabel1.Text =
+            toolStripStatusLabel_message.Text =
              "CpkMaker.dll Ver." +
              CpkMaker.GetDllVersionString() + "  "
-             +toolStripStatusLabel1.Text;
+             +toolStripStatusLabel_message.Text;
             SetGapToolBerText();
             FormMain_SizeChanged(this, e);
 
@@ -1004,7 +1004,7 @@ namespace CpkTest
         /// <param name="msg">表示文字列</param>
         private void SetStatusBarMessage(string msg)
         {
-            this.toolStripStatusLabel1.Text = msg;
+            this.toolStripStatusLabel_message.Text = msg;
         }
 
         /// <summary>
@@ -1024,7 +1024,7 @@ namespace CpkTest
             ulong count;
 
             count = (ulong)m_cpkmkr.FileDatas.Count;
-            this.toolStripStatusLabel2.Text = string.Format("{0} file(s) registered.", count.ToString("N0"));
+            this.toolStripStatusLabel_fileCount.Text = string.Format("{0} file(s) registered.", count.ToString("N0"));
         }
 
         private string GetCurrentFileNeme()
@@ -1210,7 +1210,7 @@ namespace CpkTest
                         this.Cursor = Cursors.Default;
                         SetStatusBarMessage("Error Stop : " + m_cpkmkr.ErrorMessage);
                         UpdateDiaplayItem(AppStatus.BuiltCpkError);
-                        MessageBox.Show(toolStripStatusLabel1.Text, "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                        MessageBox.Show(toolStripStatusLabel_message.Text, "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                         toolStripProgressBar.Visible = false;
 
                         m_enter_flg = false;
@@ -1231,7 +1231,7 @@ namespace CpkTest
                                                  + m_cpkmkr.WorkingMessage);
                         SetStatusBarMessageRight("");
 
-                        this.toolStripStatusLabel2.Text = "";
+                        this.toolStripStatusLabel_fileCount.Text = "";
                         // Building runs one Execute step per tick. The timer is turned on again
                         // only while building is in progress, and turning it off ends the build.
                         timer_build.Enabled = true;

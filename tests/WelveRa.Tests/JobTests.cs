@@ -74,7 +74,7 @@ namespace WelveRa.Tests
                 Assert.Equal(Path.Combine(dir, "sub", "n.txt"), n[7]);
                 Assert.StartsWith("Total File size : ", Status(f));
                 Assert.Equal("0 file(s) excluded.", Status(f, "toolStripStatusLabel_rightMessage"));
-                Assert.Equal("3 file(s) registered.", Status(f, "toolStripStatusLabel2"));
+                Assert.Equal("3 file(s) registered.", Status(f, "toolStripStatusLabel_fileCount"));
                 Assert.True(Field<Button>(f, "button_buildCpkFile").Enabled);
             });
         }
@@ -117,7 +117,7 @@ namespace WelveRa.Tests
             {
                 Register(f, Path.Combine(root, "base"));
                 int ticks = 0;
-                Field<ToolStripStatusLabel>(f, "toolStripStatusLabel1").TextChanged += (s, e) =>
+                Field<ToolStripStatusLabel>(f, "toolStripStatusLabel_message").TextChanged += (s, e) =>
                 {
                     if (Status(f).StartsWith("Building... ")) ticks++;
                 };

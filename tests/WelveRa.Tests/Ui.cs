@@ -81,7 +81,7 @@ namespace WelveRa.Tests
             Call(o, handler, null, EventArgs.Empty);
         }
 
-        public static string Status(FormMain f, string label = "toolStripStatusLabel1")
+        public static string Status(FormMain f, string label = "toolStripStatusLabel_message")
         {
             return Field<ToolStripStatusLabel>(f, label).Text;
         }
