@@ -60,7 +60,7 @@ namespace CpkTest
         private System.Windows.Forms.FolderBrowserDialog folderBrowserDialog_extractFile;
         private System.Windows.Forms.ColumnHeader columnHeader_originalSize;
         private System.Windows.Forms.ColumnHeader columnHeader_compressPercentage;
-        private System.Windows.Forms.Button button_editExceptionFiles;
+        private System.Windows.Forms.Button button_editExcludeFiles;
         private System.Windows.Forms.ToolStripContainer toolStripContainer;
         private System.Windows.Forms.ToolStrip toolStripBase;
         private System.Windows.Forms.ToolStripButton toolStripButton_openCpkFile;
@@ -114,7 +114,7 @@ namespace CpkTest
             this.timer_build = new System.Windows.Forms.Timer(this.components);
             this.openFileDialog = new System.Windows.Forms.OpenFileDialog();
             this.folderBrowserDialog_extractFile = new System.Windows.Forms.FolderBrowserDialog();
-            this.button_editExceptionFiles = new System.Windows.Forms.Button();
+            this.button_editExcludeFiles = new System.Windows.Forms.Button();
             this.toolStripContainer = new System.Windows.Forms.ToolStripContainer();
             this.button_showCpkFileInfo = new System.Windows.Forms.Button();
             this.button_cancel = new System.Windows.Forms.Button();
@@ -327,16 +327,16 @@ namespace CpkTest
             // 
             this.folderBrowserDialog_extractFile.Description = "Select a Extracting folder from CPK file.";
             // 
-            // button_editExceptionFiles
+            // button_editExcludeFiles
             // 
-            this.button_editExceptionFiles.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-            this.button_editExceptionFiles.Location = new System.Drawing.Point(4, 381);
-            this.button_editExceptionFiles.Name = "button_editExceptionFiles";
-            this.button_editExceptionFiles.Size = new System.Drawing.Size(137, 32);
-            this.button_editExceptionFiles.TabIndex = 6;
-            this.button_editExceptionFiles.Text = "&Edit Excluded files ...";
-            this.button_editExceptionFiles.UseVisualStyleBackColor = true;
-            this.button_editExceptionFiles.Click += new System.EventHandler(this.button_editExcludeFiles_Click);
+            this.button_editExcludeFiles.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.button_editExcludeFiles.Location = new System.Drawing.Point(4, 381);
+            this.button_editExcludeFiles.Name = "button_editExcludeFiles";
+            this.button_editExcludeFiles.Size = new System.Drawing.Size(137, 32);
+            this.button_editExcludeFiles.TabIndex = 6;
+            this.button_editExcludeFiles.Text = "&Edit Excluded files ...";
+            this.button_editExcludeFiles.UseVisualStyleBackColor = true;
+            this.button_editExcludeFiles.Click += new System.EventHandler(this.button_editExcludeFiles_Click);
             // 
             // toolStripContainer
             // 
@@ -345,7 +345,7 @@ namespace CpkTest
             // 
             this.toolStripContainer.ContentPanel.Controls.Add(this.button_showCpkFileInfo);
             this.toolStripContainer.ContentPanel.Controls.Add(this.button_cancel);
-            this.toolStripContainer.ContentPanel.Controls.Add(this.button_editExceptionFiles);
+            this.toolStripContainer.ContentPanel.Controls.Add(this.button_editExcludeFiles);
             this.toolStripContainer.ContentPanel.Controls.Add(this.listView_contentsList);
             this.toolStripContainer.ContentPanel.Controls.Add(this.button_buildCpkFile);
             this.toolStripContainer.ContentPanel.Controls.Add(this.button_clear);
@@ -501,7 +501,7 @@ namespace CpkTest
         /// アプリケーションが保持する状態に応じた表示
         /// </summary>
         /// <param name="stat">アプリケーションの状態</param>
-        private void UpdateDiaplayItem(AppStatus stat)
+        private void UpdateDisplayItem(AppStatus stat)
         {
             // The state is saved before the controls are updated. The watcher and the double-click
             // handler check it later.
@@ -519,7 +519,7 @@ namespace CpkTest
                     this.button_buildCpkFile.Enabled = false;
                     this.button_buildCpkFile.Visible = true;
                     this.toolStripButton_openCpkFile.Enabled = true;
-                    this.button_editExceptionFiles.Enabled = true;
+                    this.button_editExcludeFiles.Enabled = true;
                     this.button_cancel.Visible = false;
                     this.button_showCpkFileInfo.Enabled = false;
                     break;
@@ -533,7 +533,7 @@ namespace CpkTest
                     this.button_buildCpkFile.Enabled = false;
                     this.button_buildCpkFile.Visible = true;
                     this.toolStripButton_openCpkFile.Enabled = false;
-                    this.button_editExceptionFiles.Enabled = false;
+                    this.button_editExcludeFiles.Enabled = false;
                     this.button_cancel.Visible = false;
                     this.button_showCpkFileInfo.Enabled = false;
                     break;
@@ -547,7 +547,7 @@ namespace CpkTest
                     this.button_buildCpkFile.Enabled = true;
                     this.button_buildCpkFile.Visible = true;
                     this.toolStripButton_openCpkFile.Enabled = true;
-                    this.button_editExceptionFiles.Enabled = true;
+                    this.button_editExcludeFiles.Enabled = true;
                     this.button_cancel.Visible = false;
                     this.button_showCpkFileInfo.Enabled = false;
                     break;
@@ -563,7 +563,7 @@ namespace CpkTest
                     this.button_buildCpkFile.Enabled = false;
                     this.button_buildCpkFile.Visible = true;
                     this.toolStripButton_openCpkFile.Enabled = true;
-                    this.button_editExceptionFiles.Enabled = true;
+                    this.button_editExcludeFiles.Enabled = true;
                     this.button_cancel.Visible = false;
                     this.button_showCpkFileInfo.Enabled = true;
                     break;
@@ -577,7 +577,7 @@ namespace CpkTest
                     this.button_buildCpkFile.Enabled = false;
                     this.button_buildCpkFile.Visible = false;
                     this.toolStripButton_openCpkFile.Enabled = false;
-                    this.button_editExceptionFiles.Enabled = false;
+                    this.button_editExcludeFiles.Enabled = false;
                     this.button_cancel.Visible = true;
                     this.button_showCpkFileInfo.Enabled = false;
                     break;
@@ -594,7 +594,7 @@ namespace CpkTest
                     this.button_buildCpkFile.Enabled = true;
                     this.button_buildCpkFile.Visible = true;
                     this.toolStripButton_openCpkFile.Enabled = true;
-                    this.button_editExceptionFiles.Enabled = true;
+                    this.button_editExcludeFiles.Enabled = true;
                     this.button_cancel.Visible = false;
                     this.button_showCpkFileInfo.Enabled = false;
                     break;
@@ -789,7 +789,7 @@ namespace CpkTest
             // during the scan can also raise the refresh prompt.
             StartWatchingFolder(fpath);
 
-            UpdateDiaplayItem(AppStatus.RegstingContentsFile);
+            UpdateDisplayItem(AppStatus.RegstingContentsFile);
             toolStripStatusLabel_message.Text = "";
             this.Cursor = Cursors.WaitCursor;
             toolStripProgressBar.Visible = true;
@@ -812,7 +812,7 @@ namespace CpkTest
             str = EnumFilesRecursively(fpath, "*.*");
 
             string excludestr = LoadExcludeFileList();
-            mask = GetExceptionRegularExspresstionMask(excludestr);
+            mask = GetExcludeRegularExpressionMask(excludestr);
 
             SetStatusBarMessage("Registering files...");
             /* ファイルを登録する */
@@ -846,7 +846,7 @@ namespace CpkTest
             SetStatusBarMessageRight(m_num_excluded.ToString("N0") + " file(s) excluded.");
             this.Cursor = Cursors.Default;
             toolStripProgressBar.Visible = false;
-            UpdateDiaplayItem(AppStatus.RegsteredContentsFile);
+            UpdateDisplayItem(AppStatus.RegsteredContentsFile);
         }
 
         /// <summary>
@@ -854,7 +854,7 @@ namespace CpkTest
         /// </summary>
         /// <param name="fpath">ファイルパス</param>
         /// <returns>成功時に真</returns>
-        private bool AnalizeCpkFile(string fpath)
+        private bool AnalyzeCpkFile(string fpath)
         {
             toolStripStatusLabel_message.Text = "";
             if (Path.GetExtension(fpath).ToUpper().Equals(".CPK") == true)
@@ -867,7 +867,7 @@ namespace CpkTest
                 }
                 this.toolStripTextBox_baseDirectory.Text = m_cpkmkr.BaseDirectory;
                 ShowInfo(m_cpkmkr);
-                UpdateDiaplayItem(AppStatus.OpendCpk);
+                UpdateDisplayItem(AppStatus.OpendCpk);
                 this.Cursor = Cursors.Default;
                 return true;
             }
@@ -886,7 +886,7 @@ namespace CpkTest
             }
             else
             {
-                if (AnalizeCpkFile(registerpath) == false)
+                if (AnalyzeCpkFile(registerpath) == false)
                 {
                     new FormMessage(this).ShowError("Failed analyze of CPK file.");
                 }
@@ -938,7 +938,7 @@ namespace CpkTest
              "CpkMaker.dll Ver." +
              CpkMaker.GetDllVersionString() + "  "
              +toolStripStatusLabel_message.Text;
-            SetGapToolBerText();
+            SetGapToolBarText();
             FormMain_SizeChanged(this, e);
 
             LoadSettings();
@@ -1027,7 +1027,7 @@ namespace CpkTest
             this.toolStripStatusLabel_fileCount.Text = string.Format("{0} file(s) registered.", count.ToString("N0"));
         }
 
-        private string GetCurrentFileNeme()
+        private string GetCurrentFileName()
         {
             if (this.listView_contentsList.SelectedItems.Count > 0)
             {
@@ -1053,7 +1053,7 @@ namespace CpkTest
             {
                 // The content file path (column 3) and the file name (column 2) are joined with a
                 // backslash. With nothing selected the name is "" and nothing is deleted.
-                string filename = GetCurrentFileNeme();
+                string filename = GetCurrentFileName();
                 if (filename.Equals("") == false)
                 {
                     m_cpkmkr.DeleteFile(GetCurrentFilePath() + "\\" + filename);
@@ -1071,7 +1071,7 @@ namespace CpkTest
             this.toolStripTextBox_baseDirectory.Text = "";
             ShowInfo(m_cpkmkr);
             // This runs from Shown, so m_cpkmkr must already exist when the list is cleared.
-            UpdateDiaplayItem(AppStatus.Empty);
+            UpdateDisplayItem(AppStatus.Empty);
         }
 
         /// <summary>
@@ -1156,7 +1156,7 @@ namespace CpkTest
                 /* CPKファイルの設計情報を指定する */
                 m_cpkmkr.StartToBuild(m_form.CpkFilePath);
 
-                UpdateDiaplayItem(AppStatus.BuildingCpk);
+                UpdateDisplayItem(AppStatus.BuildingCpk);
                 this.Cursor = Cursors.WaitCursor;
                 toolStripProgressBar.Visible = true;
                 timer_build.Enabled = true;
@@ -1193,7 +1193,7 @@ namespace CpkTest
                     this.Cursor = Cursors.Default;
                     ShowInfo(m_cpkmkr);
                     SetStatusBarMessage(string.Format("Saved {0}.", m_cpk_file_path.Replace("\\", "/")));
-                    UpdateDiaplayItem(AppStatus.BuiltCpk);
+                    UpdateDisplayItem(AppStatus.BuiltCpk);
                     toolStripProgressBar.Visible = false;
 
                     FormMessage frm = new FormMessage(this);
@@ -1209,7 +1209,7 @@ namespace CpkTest
                         /* エラー終結 */
                         this.Cursor = Cursors.Default;
                         SetStatusBarMessage("Error Stop : " + m_cpkmkr.ErrorMessage);
-                        UpdateDiaplayItem(AppStatus.BuiltCpkError);
+                        UpdateDisplayItem(AppStatus.BuiltCpkError);
                         MessageBox.Show(toolStripStatusLabel_message.Text, "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                         toolStripProgressBar.Visible = false;
 
@@ -1363,7 +1363,7 @@ namespace CpkTest
             if (frm.ShowDialog() == DialogResult.OK)
             {
                 string str = frm.textBox_editText.Text;
-                SaveExceptionFileList(str);
+                SaveExcludeFileList(str);
 
                 // Rescanning is only offered for a packed folder. An opened CPK's base directory
                 // is not a folder to enumerate.
@@ -1381,7 +1381,7 @@ namespace CpkTest
             }
         }
 
-        private string GetExceptionFileListPath()
+        private string GetExcludeFileListPath()
         {
             return System.IO.Path.Combine(
                     GetModulePath(),
@@ -1391,11 +1391,11 @@ namespace CpkTest
         private string LoadExcludeFileList()
         {
             string str,str_main = "";
-            if (System.IO.File.Exists(GetExceptionFileListPath()) == true)
+            if (System.IO.File.Exists(GetExcludeFileListPath()) == true)
             {
                 // Blank lines are dropped and every kept line ends with "\r\n". The mask builder
                 // depends on this.
-                System.IO.StreamReader reader = new System.IO.StreamReader(GetExceptionFileListPath());
+                System.IO.StreamReader reader = new System.IO.StreamReader(GetExcludeFileListPath());
                 str = reader.ReadLine();
                 if (str != null)
                 {
@@ -1415,16 +1415,16 @@ namespace CpkTest
             return str_main;
         }
 
-        private void SaveExceptionFileList(string edited_str)
+        private void SaveExcludeFileList(string edited_str)
         {
-            System.IO.StreamWriter writer = new System.IO.StreamWriter(GetExceptionFileListPath());
+            System.IO.StreamWriter writer = new System.IO.StreamWriter(GetExcludeFileListPath());
             // WriteLine adds a trailing line break. The loader and the mask builder both ignore
             // it.
             writer.WriteLine(edited_str);
             writer.Close();
         }
 
-        private string GetExceptionRegularExspresstionMask(string instr)
+        private string GetExcludeRegularExpressionMask(string instr)
         {
             int len;
             string str;
@@ -1469,7 +1469,7 @@ namespace CpkTest
             return null;
         }
 
-        private void SetGapToolBerText()
+        private void SetGapToolBarText()
         {
             /* ツールバーのアドレス欄のギャップを設定 */
             m_gap_width_text = this.Size.Width - this.toolStripTextBox_baseDirectory.Size.Width;
@@ -1522,7 +1522,7 @@ namespace CpkTest
             timer_build.Enabled = false;
             toolStripProgressBar.Visible = false;
             this.Cursor = Cursors.Default;
-            UpdateDiaplayItem(AppStatus.BuiltCpkError);
+            UpdateDisplayItem(AppStatus.BuiltCpkError);
         }
 
         private string GetSizingStringWithUnit(ulong size)
