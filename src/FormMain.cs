@@ -828,7 +828,7 @@ namespace CpkTest
                 {
                     // The third argument is the index in the enumerated list, not a count of added
                     // files, so excluded files leave gaps in these numbers.
-                    m_cpkmkr.AddFile(str[i], relpath, (uint)i);
+                    m_cpkmkr.AddFile(str[i], relpath, i);
                 }
                 else
                 {
@@ -1021,10 +1021,7 @@ namespace CpkTest
         /// </summary>
         private void ShowCount()
         {
-            ulong count;
-
-            count = (ulong)m_cpkmkr.FileDatas.Count;
-            this.toolStripStatusLabel_fileCount.Text = string.Format("{0} file(s) registered.", count.ToString("N0"));
+            this.toolStripStatusLabel_fileCount.Text = string.Format("{0} file(s) registered.", m_cpkmkr.FileDatas.Count.ToString("N0"));
         }
 
         private string GetCurrentFileName()
@@ -1493,7 +1490,7 @@ namespace CpkTest
         private string GetApplicationVersionFromResource()
         {
             string[] bl;
-            string str,rt;
+            string rt;
             int i;
             rt = System.Diagnostics.FileVersionInfo.GetVersionInfo(
                     System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion;
@@ -1509,8 +1506,7 @@ namespace CpkTest
                     bl[i] = "0" + bl[i];
                 }
             }
-            str = string.Format("{0}.{1}.{2}", bl[0], bl[1], bl[2]);
-            return str;
+            return string.Format("{0}.{1}.{2}", bl[0], bl[1], bl[2]);
         }
 
         private void button_cancel_Click(object sender, EventArgs e)
@@ -1563,16 +1559,11 @@ namespace CpkTest
             writer.WriteStartElement("Configure");
             // DataAlign is written as an int and read back as uint, so values above int.MaxValue
             // would not survive the round trip.
-            int tmpalign = (int)this.m_data_align;
-            writer.WriteAttributeString("DataAlign", tmpalign.ToString());
-            bool fc = this.m_force_compress;
-            writer.WriteAttributeString("TryCompress", fc.ToString());
-            uint tmpfm = this.m_file_mode;
-            writer.WriteAttributeString("FileMode", tmpfm.ToString());
-            bool of = this.m_output_header;
-            writer.WriteAttributeString("OutputHeader", of.ToString());
-            bool md = this.m_mask_dir_info;
-            writer.WriteAttributeString("MaskDirectriesInfo", md.ToString());
+            writer.WriteAttributeString("DataAlign", ((int)this.m_data_align).ToString());
+            writer.WriteAttributeString("TryCompress", this.m_force_compress.ToString());
+            writer.WriteAttributeString("FileMode", this.m_file_mode.ToString());
+            writer.WriteAttributeString("OutputHeader", this.m_output_header.ToString());
+            writer.WriteAttributeString("MaskDirectriesInfo", this.m_mask_dir_info.ToString());
             writer.WriteEndElement();
             writer.WriteEndElement();
             writer.WriteEndElement();

@@ -52,18 +52,17 @@ namespace CpkTest
         public bool OutputHeader {
             // The header is only reported when the mode is ID or ID + Filename; a ticked box is
             // ignored in Filename mode, where it is also disabled.
-            get { if (!this.checkBox_outputHeader.Checked) { return false; } return (((FileMode != 0) ? true : false)); }
+            get { if (!this.checkBox_outputHeader.Checked) { return false; } return FileMode != 0; }
             set { this.checkBox_outputHeader.Checked = value;  }
         }
 
         private void button_startToBuilding_Click(object sender, EventArgs e)
         {
-            bool isFound  = true;
+            bool isFound = false;
             string text = comboBox_cpkFilePath.Text;
 
             // Adds the typed path to the drop-down history only if an equal string is not already
             // there, so repeats never pile up.
-            isFound = false;
             foreach (var item in comboBox_cpkFilePath.Items) {
                 if (item.Equals(text) == true) {
                     isFound = true;
